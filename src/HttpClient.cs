@@ -33,7 +33,7 @@ namespace AWSIoTHttpClient
             get { return typeof(Amazon.IotData.AmazonIotDataClient).Assembly.GetName().Version.ToString(); }
         }
 
-        public HttpClient(string accessKey, string scretAccessKey, Uri endpointUri, Uri proxy, TimeSpan timeout)
+        public HttpClient(string accessKey, string secretAccessKey, Uri endpointUri, Uri proxy, TimeSpan timeout)
         {
             // AWS IoT用HTTPクライアントインスタンスの生成.
             var config = new AmazonIotDataConfig
@@ -52,7 +52,7 @@ namespace AWSIoTHttpClient
             }
             config.Validate();
 
-            awsIoTData = new AmazonIotDataClient(accessKey, scretAccessKey, config);
+            awsIoTData = new AmazonIotDataClient(accessKey, secretAccessKey, config);
         }
 
         public void Publish(string msg, string topic, int qos)
