@@ -30,7 +30,7 @@ namespace AWSIoTHttpClient
 
         public static string getVersion
         {
-            get { return typeof(Amazon.IotData.AmazonIotDataClient).Assembly.GetName().Version.ToString(); }
+            get { return typeof(AmazonIotDataClient).Assembly.GetName().Version.ToString(); }
         }
 
         public HttpClient(string accessKey, string secretAccessKey, Uri endpointUri, Uri proxy, TimeSpan timeout)
