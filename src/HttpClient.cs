@@ -78,7 +78,7 @@ namespace AWSIoTHttpClient
         }
 
         /// <summary>
-        /// サブスクライザ解除
+        /// サブスクライバ解除
         /// </summary>
         /// <param name="topicList"></param>
         public void UnregisterSubscribe(string[] topicList)
